@@ -128,8 +128,8 @@ namespace UnityEngine
 
 		static float Wrap(float rad)
 		{
-			float d = rad * Mathf.Rad2Deg % 360;
-			return d < 0 ? d + 360 : d;
+			float d = rad * Mathf.Rad2Deg % 360 + 360;
+			return d >= 360 ? d - 360 : d;
 		}
 
 		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)

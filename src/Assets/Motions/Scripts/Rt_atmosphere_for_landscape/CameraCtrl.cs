@@ -572,6 +572,7 @@ public class CameraCtrl : MonoBehaviour
 				pos += AOD_prdn[0].posDay * (Mathf.Cos(angle) * 0.1f) * 0.4f;
 
 				transform.position = pos;
+				transform.rotation = Quaternion.Slerp(Quaternion.Euler(Lock_prdn[camIdx].rotDay), GetLandsRotation(), perin);
 				planet.sharedMaterial.SetFloat("_distt", Mathf.Clamp01(sinIn(1 - rt)));
 				planet.sharedMaterial.SetFloat("_bloomt", Mathf.Clamp01(sinIn(1 - rt)));
 
