@@ -75,11 +75,15 @@ public static class Scene
 		return ctrl;
 	}
 
-	// frames of 1/60 s until the transition settles: three seconds at least, ten at most
+	// frames of 1/60 s until the transition has settled for three seconds, twelve seconds at most
 	public static void Settle(CameraCtrl ctrl)
 	{
-		for (int i = 0; i < 600 && (i < 180 || ctrl.rt < 1); i++)
+		int settled = 0;
+		for (int i = 0; i < 720 && settled < 180; i++)
+		{
 			Host.Frame(1 / 60f);
+			settled = ctrl.rt < 1 ? 0 : settled + 1;
+		}
 	}
 
 	public static Transform SelectedLand(CameraCtrl ctrl)

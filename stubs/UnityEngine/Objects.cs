@@ -241,11 +241,9 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public bool isPlaying { get; private set; }
-
+		// no sound device here
 		public void Play()
 		{
-			isPlaying = true;
 		}
 	}
 
