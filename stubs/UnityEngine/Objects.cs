@@ -179,17 +179,22 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 p)
 		{
 			Vector3 v = transform.rotation.Inverse() * (p - transform.position);
-			float h = v.z * Mathf.Sin(fieldOfView * Mathf.Deg2Rad / 2) / Mathf.Cos(fieldOfView * Mathf.Deg2Rad / 2);
-			float w = h * Screen.width / Screen.height;
-			return new Vector3((1 + v.x / w) * Screen.width / 2, (1 + v.y / h) * Screen.height / 2, v.z);
+			Vector2 half = HalfView(v.z);
+			return new Vector3((1 + v.x / half.x) * Screen.width / 2, (1 + v.y / half.y) * Screen.height / 2, v.z);
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
-			float h = p.z * Mathf.Sin(fieldOfView * Mathf.Deg2Rad / 2) / Mathf.Cos(fieldOfView * Mathf.Deg2Rad / 2);
-			float w = h * Screen.width / Screen.height;
-			Vector3 v = new Vector3((p.x * 2 / Screen.width - 1) * w, (p.y * 2 / Screen.height - 1) * h, p.z);
+			Vector2 half = HalfView(p.z);
+			Vector3 v = new Vector3((p.x * 2 / Screen.width - 1) * half.x, (p.y * 2 / Screen.height - 1) * half.y, p.z);
 			return transform.position + transform.rotation * v;
+		}
+
+		// half the width and height of the view at distance z
+		Vector2 HalfView(float z)
+		{
+			float h = z * Mathf.Sin(fieldOfView * Mathf.Deg2Rad / 2) / Mathf.Cos(fieldOfView * Mathf.Deg2Rad / 2);
+			return new Vector2(h * Screen.width / Screen.height, h);
 		}
 	}
 
