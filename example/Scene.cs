@@ -24,14 +24,14 @@ public static class Scene
 		planetRenderer.sharedMaterial = new Material("Planet");
 		PlanetRot planetRot = sphere.AddComponent<PlanetRot>();
 
-		//三个桌面落点在星球表面（半径50）不同的纬度和经度上
+		//三个桌面落点在星球表面（单位球半径0.5，缩放100后为50）不同的纬度和经度上
 		Vector2[] latLon = { new Vector2(20, 30), new Vector2(-15, 150), new Vector2(35, 250) };
 		Transform[] points = new Transform[latLon.Length];
 		for (int i = 0; i < points.Length; i++)
 		{
 			points[i] = new GameObject("LandPoint" + (i + 1)).transform;
 			points[i].SetParent(sphere.transform);
-			points[i].localPosition = Quaternion.Euler(new Vector3(-latLon[i].x, latLon[i].y, 0)) * new Vector3(0, 0, 50);
+			points[i].localPosition = Quaternion.Euler(new Vector3(-latLon[i].x, latLon[i].y, 0)) * new Vector3(0, 0, 0.5f);
 
 			GameObject land = new GameObject("mars" + (i + 1));
 			Renderer landRenderer = land.AddComponent<Renderer>();

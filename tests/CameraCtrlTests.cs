@@ -116,6 +116,7 @@ public class CameraCtrlTests
 		Op("AOD_0");
 		Assert.Contains("OS <- AODFinish_765", os.ToString());
 		Assert.Equal(80, c.focus.position.y, 0);
+		Assert.Equal(50, (c.landsPoint[c.tgtLandsPoint].position - c.focus.position).magnitude, 1);
 		Op("Lock");
 		Op("AOD_2");
 		Assert.Contains("OS <- AODFinish_1576", os.ToString());

@@ -109,7 +109,7 @@ namespace UnityEngine
 		}
 	}
 
-	// scale is left out of world positions
+	// world positions take in the parents' scale, as in Unity
 	public class Transform : Component
 	{
 		public Vector3 localPosition;
@@ -136,10 +136,35 @@ namespace UnityEngine
 			return children[index];
 		}
 
+		internal Vector3 lossyScale
+		{
+			get
+			{
+				Vector3 p = parent == null ? new Vector3(1, 1, 1) : parent.lossyScale;
+				return new Vector3(p.x * localScale.x, p.y * localScale.y, p.z * localScale.z);
+			}
+		}
+
 		public Vector3 position
 		{
-			get { return parent == null ? localPosition : parent.position + parent.rotation * localPosition; }
-			set { localPosition = parent == null ? value : parent.rotation.Inverse() * (value - parent.position); }
+			get
+			{
+				if (parent == null)
+					return localPosition;
+				Vector3 s = parent.lossyScale;
+				return parent.position + parent.rotation * new Vector3(localPosition.x * s.x, localPosition.y * s.y, localPosition.z * s.z);
+			}
+			set
+			{
+				if (parent == null)
+				{
+					localPosition = value;
+					return;
+				}
+				Vector3 v = parent.rotation.Inverse() * (value - parent.position);
+				Vector3 s = parent.lossyScale;
+				localPosition = new Vector3(v.x / s.x, v.y / s.y, v.z / s.z);
+			}
 		}
 
 		public Quaternion rotation
