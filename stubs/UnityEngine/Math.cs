@@ -226,7 +226,7 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
-		public const float Rad2Deg = 180 / PI;
+		public const float Rad2Deg = 1 / Deg2Rad;
 		public const float Deg2Rad = PI / 180;
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }

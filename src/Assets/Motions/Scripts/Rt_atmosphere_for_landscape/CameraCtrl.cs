@@ -727,7 +727,7 @@ public class CameraCtrl : MonoBehaviour
 				if (tgtLandsPoint >= 0 && tgtLandsPoint < landsPoint.Length)
 				{
 					Vector3 v = landsPoint[tgtLandsPoint].localPosition;
-					float a = 57.2957795f * Mathf.Atan2(v.x, v.z) + UnityEngine.Random.Range(180f, 180f + 120f);
+					float a = Mathf.Rad2Deg * Mathf.Atan2(v.x, v.z) + UnityEngine.Random.Range(180f, 180f + 120f);
 
 					offsetRot = a;
 					planetRot.transform.localEulerAngles = new Vector3(0, -offsetRot, 0);
@@ -1015,7 +1015,7 @@ public class CameraCtrl : MonoBehaviour
 			v2.y = 0;
 			v2 = Vector3.Normalize(planetRot.transform.localRotation * v2);
 
-			float a = 57.2957795f * Mathf.Atan2(v2.z, v2.x) - 180;
+			float a = Mathf.Rad2Deg * Mathf.Atan2(v2.z, v2.x) - 180;
 
 			if (a < -180) a += 360;
 
@@ -1027,7 +1027,7 @@ public class CameraCtrl : MonoBehaviour
 	public float GetPlanetRotAngleV()
 	{
 		Vector3 v2 = landsPoint[tgtLandsPoint].localPosition;
-		return 57.2957795f * Mathf.Atan2(v2.y, Mathf.Sqrt(v2.x * v2.x + v2.z * v2.z));
+		return Mathf.Rad2Deg * Mathf.Atan2(v2.y, Mathf.Sqrt(v2.x * v2.x + v2.z * v2.z));
 	}
 
 	public bool landscapeInDay()
